@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using LinqTools;
 
 using LitJson;
 using System.Xml.XPath;
