@@ -647,7 +647,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == typeof(Engine).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || engineType || f.IsDefined(typeof(SerializeField), false)))
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || !(f.IsPublic || engineType || f.IsDefined(typeof(SerializeField), false)))
                     {
                         continue;
                     }
