@@ -345,7 +345,7 @@ public class GameLogic : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, OuyaSDK.I
 	            GameObject[] pickupTypes = new GameObject[3] { EditorManager.pickups["GoldDiamond"], EditorManager.pickups["GreenDiamond"], EditorManager.pickups["Ruby"] };
 	            for (int i = 0; i < half; i++)
 	            {
-	                GameObject pickup = pickupTypes[UnityEngine.Random.Range(0, EditorManager.pickups.Count - 1)];
+	                GameObject pickup = pickupTypes[UnityEngine.Random.Range(0, pickupTypes.Length)];
 	                GameObject deployedPickup = (GameObject)Instantiate(pickup, transform.position + Vector3.up * 2f, Quaternion.identity);
 	                Pickup pickupComponent = deployedPickup.GetComponent<Pickup>();
 	                pickupComponent.scoreForPickup = individualScore;
@@ -536,8 +536,8 @@ public class GameLogic : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, OuyaSDK.I
 	        }
         } else if (levelSpawnerObject != null) {
             levelSpawnerObject.ReloadLevel();
-	        MainCameraPerspective.backgroundColor = m_editorObject.currentLevel.backgroundColor;
-	        PreviewCameraPerspective.backgroundColor = m_editorObject.currentLevel.backgroundColor;
+	        MainCameraPerspective.backgroundColor = levelSpawnerObject.currentLevel.backgroundColor;
+	        PreviewCameraPerspective.backgroundColor = levelSpawnerObject.currentLevel.backgroundColor;
         }
 		transform.position = playerStart;
 		if(inGame == false)	{

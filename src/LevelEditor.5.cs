@@ -413,6 +413,7 @@ public partial class LevelEditor : MonoBehaviour
             logic.SetFinishLine(m_currentLevel.endPosition, m_currentLevel.endSize); 
             logic.levelParTime = m_currentLevel.parTime;
             logic.AssessmentAwesome = m_currentLevel.awesomeScore;
+            logic.levelBallOutHeight = m_currentLevel.ballOutHeight;
             // ballType must be a key in EditorManager.materials, or this lookup throws.
             logic.gameObject.renderer.material = EditorManager.materials[m_currentLevel.ballType];
             // Startup is called only after every field above is set.

@@ -306,7 +306,5 @@ public class LevelSpawner : MonoBehaviour
         logic.gameObject.renderer.material = EditorManager.materials[currentLevel.ballType];
 
         logic.PreviewCameraPerspective.transform.position = currentLevel.previewScreenPosition;
-        logic.PreviewCameraPerspective.backgroundColor = currentLevel.backgroundColor;
-        logic.MainCameraPerspective.backgroundColor = currentLevel.backgroundColor;
     }
 }
