@@ -144,9 +144,9 @@ public static class GameManager
     }
 
     /// <summary>
-    /// The level as XML: what SaveLevel writes and SendLevel uploads.
+    /// The level as XML: what SaveLevel writes, SendLevel uploads and the editor's MD5 is taken of.
     /// </summary>
-    private static byte[] LevelXml(Level level)
+    public static byte[] LevelXml(Level level)
     {
         MemoryStream stream = new MemoryStream();
         new XmlSerializer(typeof(Level)).Serialize(stream, level);

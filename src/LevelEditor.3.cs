@@ -597,13 +597,43 @@ public partial class LevelEditor : MonoBehaviour
     }
 
 
+    /// <summary>
+    /// Makes the stamp's parent at the position, in place of the one before, holding an instance
+    /// of each of its blocks at its stored position.
+    /// </summary>
     private void CreateStampObjects(Stamp s, Vector3 position)
     {
-		return;
+        if (m_currentlySelectedStampParent != null)
+        {
+            DestroyObject(m_currentlySelectedStampParent);
+        }
+        m_currentlySelectedStampParent = new GameObject();
+        m_currentlySelectedStampParent.name = s.stampName;
+        m_currentlySelectedStampParent.transform.position = position;
+
+        foreach (StampBlock sb in s.blocks)
+        {
+            GameObject go = (GameObject)Instantiate(EditorManager.blocks[sb.blockName]);
+            go.name = sb.blockName;
+            go.transform.position = sb.position;
+            Vector3 rotAmount = go.transform.rotation.eulerAngles;
+            rotAmount.y = sb.orientation * 90;
+            Quaternion yrot = new Quaternion();
+            yrot.eulerAngles = rotAmount;
+            go.transform.rotation = yrot;
+            go.transform.parent = m_currentlySelectedStampParent.transform;
+        }
     }
 
     private Stamp FindStampForName(string name)
     {
+        foreach (Stamp stamp in GameManager.localStamps)
+        {
+            if (stamp.stampName == name)
+            {
+                return stamp;
+            }
+        }
 		return null;
     }
 

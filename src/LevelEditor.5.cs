@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 
 public partial class LevelEditor : MonoBehaviour
 {
@@ -345,6 +346,42 @@ public partial class LevelEditor : MonoBehaviour
         {
             m_showLevelDetails = true;
             m_showMainMenu = false;
+        }
+        
+        // Sharing needs the online login. The preview is rendered and the server asked about the
+        // level while the agreement is read; the share windows' Close undoes all of this.
+        if(GUILayout.Button("Share..."))
+        {
+            m_showMainMenu = false;
+            m_allowUpdates = false;
+            if(!GameManager.mwOnline)
+            {
+                m_showNeedOnlineWindow = true;
+            }
+            else
+            {
+                m_lastDisplayMachineIcons = displayMachineIcons;
+                m_lastDisplayPlatformIcons = displayPlatformIcons;
+                m_lastDisplayRigidBodies = displayRigidBodyIcons;
+                displayMachineIcons = false;
+                displayPlatformIcons = false;
+                displayRigidBodyIcons = false;
+                
+                m_screenShotCamera.gameObject.active = true;
+                m_screenShotCamera.backgroundColor = m_editorCamera.backgroundColor;
+                m_screenShotCamera.transform.position = m_currentLevel.previewScreenPosition;
+                m_screenShotCamera.orthographicSize = m_currentLevel.previewScreenZoom;
+                m_screenShotCamera.Render();
+                m_firstTimeShare = true;
+                
+                m_md5 = string.Empty;
+                foreach(byte b in MD5.Create().ComputeHash(GameManager.LevelXml(m_currentLevel)))
+                {
+                    m_md5 += b.ToString("x2");
+                }
+                StartCoroutine(GameManager.CheckLevelExists(m_md5, m_currentLevel.levelName));
+                m_showLicenceWindow = true;
+            }
         }
         
         // Running always saves first, snapshot included, so the played level matches what is on

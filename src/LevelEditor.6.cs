@@ -608,13 +608,20 @@ public partial class LevelEditor : MonoBehaviour
 		//destroy the level block info....
 		m_currentLevel.blocks.Remove (remBlock);
 		
-		// The block stays under the level parent and is marked only by a platform icon child. It
-		// is not added to targetStamp.blocks, and m_levelIsDirty is not set.
+		// The block goes into the stamp and its object under the stamp parent, marked by a platform
+		// icon child. m_levelIsDirty is not set.
+		StampBlock stampBlock = new StampBlock();
+		stampBlock.blockName = remBlock.blockName;
+		stampBlock.position = remBlock.position;
+		stampBlock.orientation = remBlock.orientation;
+		targetStamp.blocks.Add (stampBlock);
+		
 		GameObject icon = (GameObject) Instantiate (iconObject);
 		icon.guiTexture.texture = platformIcon;
 		
 		//guess what, we need t oset the parent latre now...
 		icon.transform.parent = go.transform; //hack to parent to the block, so that we can detect it later...
+		go.transform.parent = StampParent;
 		
 		Debug.Log ("Block successfully moved to platform!");
 		
