@@ -303,14 +303,15 @@ public partial class LevelEditor : MonoBehaviour
         platform.platformBlocks.Remove(platformBlock);
         m_currentLevel.blocks.Add(platformBlock);
 
+        // The block is made active again first because the platform block editor blinks its
+        // blocks, and the icon of a hidden block is not found.
+        go.active = true;        
+
         //ok lets delete the icon too!
         Icon i = go.GetComponentInChildren<Icon>();
         Destroy(i.gameObject);
 
         go.transform.parent = m_levelParent.transform;
-        // The block is made active again because leaving the platform block editor may have left
-        // its children in any state.
-        go.active = true;        
 
         Debug.Log("Block successfully moved to level!");        
     }
