@@ -295,6 +295,7 @@ public static class Scenes
         {
             GameObject end = Solid(portal, null, new Vector3(1, 1, 0.2f));
             end.collider.isTrigger = true;
+            end.GetComponent<BoxCollider>().center = new Vector3(0, 0, 0.5f);
             Make("Mirror", end.transform).AddComponent<MirrorReflection>();
             Asset("Portals/" + portal, end);
         }

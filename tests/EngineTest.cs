@@ -23,8 +23,11 @@ public abstract class EngineTest : IDisposable
         GameManager.mwPassword = string.Empty;
         GameManager.playerHasCompletedLevelNumber = 0;
         GameManager.cameFromGame = false;
+        GameManager.highscores = null;
+        GameManager.scoreEntries = null;
         GameLogic.currentState = GameLogic.LevelState.LevelState_Preview;
         GameLogic.score = 0;
+        GameLogic.currentSecondsGlobal = 0;
         Scenes.Register();
     }
 
