@@ -27,7 +27,6 @@ namespace UnityEngine
         private static bool s_inFrame;
         private static readonly object s_nextFrame = new object();
         internal static string s_pendingLevel;
-        internal static AsyncOperation s_pendingLoad;
 
         /// <summary>The folder of Application.persistentDataPath (PlayerPrefs and the game's files).</summary>
         public static string DataPath
@@ -130,7 +129,6 @@ namespace UnityEngine
             s_assets.Clear();
             s_screen = new List<string>();
             s_pendingLevel = null;
-            s_pendingLoad = null;
             s_inFrame = false;
             Application.s_loadedLevelName = string.Empty;
             Time.Reset();
@@ -371,11 +369,6 @@ namespace UnityEngine
             {
                 return other.m_done;
             }
-            WaitForSeconds seconds = waitingOn as WaitForSeconds;
-            if (seconds != null)
-            {
-                return Time.time >= seconds.m_until;
-            }
             return true;
         }
 
@@ -544,11 +537,6 @@ namespace UnityEngine
                 string level = s_pendingLevel;
                 s_pendingLevel = null;
                 Load(level);
-                if (s_pendingLoad != null)
-                {
-                    s_pendingLoad.m_isDone = true;
-                    s_pendingLoad = null;
-                }
             }
             Input.EndFrame();
             s_inFrame = false;
@@ -647,7 +635,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == typeof(Engine).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || !(f.IsPublic || engineType || f.IsDefined(typeof(SerializeField), false)))
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || !(f.IsPublic || engineType))
                     {
                         continue;
                     }
@@ -688,19 +676,4 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Marks a private script field that the engine copies like a public one.</summary>
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
-    }
-
-    public sealed class WaitForSeconds
-    {
-        internal float m_until;
-
-        public WaitForSeconds(float seconds)
-        {
-            m_until = Time.time + seconds;
-        }
-    }
 }

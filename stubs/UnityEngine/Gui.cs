@@ -24,7 +24,6 @@ namespace UnityEngine
         private static GUISkin s_defaultSkin;
         private static Color s_color = Color.white;
         private static Color s_backgroundColor = Color.white;
-        private static Color s_contentColor = Color.white;
         private static bool s_enabled = true;
         private static List<string> s_lines = new List<string>();
         private static readonly List<string> s_clicks = new List<string>();
@@ -59,12 +58,6 @@ namespace UnityEngine
         {
             get { return s_backgroundColor; }
             set { s_backgroundColor = value; }
-        }
-
-        public static Color contentColor
-        {
-            get { return s_contentColor; }
-            set { s_contentColor = value; }
         }
 
         public static bool enabled
@@ -153,7 +146,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_skin = null;
-            s_color = s_backgroundColor = s_contentColor = Color.white;
+            s_color = s_backgroundColor = Color.white;
             s_enabled = true;
             s_lines = new List<string>();
             s_clicks.Clear();

@@ -142,27 +142,6 @@ namespace UnityEngine
             return inDirection - 2f * Dot(inNormal, inDirection) * inNormal;
         }
 
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 toTarget = target - current;
-            float distance = toTarget.magnitude;
-            if (distance <= maxDistanceDelta || distance == 0f)
-            {
-                return target;
-            }
-            return current + toTarget / distance * maxDistanceDelta;
-        }
-
-        public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-        {
-            float normalSqr = Dot(onNormal, onNormal);
-            if (normalSqr < Mathf.Epsilon)
-            {
-                return zero;
-            }
-            return onNormal * (Dot(vector, onNormal) / normalSqr);
-        }
-
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
         {
             return SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
@@ -278,9 +257,6 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
-
-        public float magnitude => (float)Math.Sqrt((double)x * x + (double)y * y);
 
         public static Vector2 operator +(Vector2 a, Vector2 b)
         {
@@ -445,11 +421,6 @@ namespace UnityEngine
             return (float)(Math.Acos(dot) * 2.0 * RadToDegDouble);
         }
 
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
-        }
-
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 zAxis = forward.normalized;
@@ -479,11 +450,6 @@ namespace UnityEngine
             }
             float t = Mathf.Min(1f, maxDegreesDelta / angle);
             return SlerpUnclamped(from, to, t);
-        }
-
-        public static Quaternion Slerp(Quaternion from, Quaternion to, float t)
-        {
-            return SlerpUnclamped(from, to, Mathf.Clamp01(t));
         }
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
@@ -761,10 +727,6 @@ namespace UnityEngine
         public static Color white => new Color(1f, 1f, 1f, 1f);
         public static Color red => new Color(1f, 0f, 0f, 1f);
         public static Color green => new Color(0f, 1f, 0f, 1f);
-        public static Color blue => new Color(0f, 0f, 1f, 1f);
-        public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -857,11 +819,6 @@ namespace UnityEngine
         public float xMax => left + rectWidth;
         public float yMax => top + rectHeight;
 
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
         public override string ToString()
         {
             return "(x:" + Mathf.FormatNumber(x, "F2") + ", y:" + Mathf.FormatNumber(y, "F2")
@@ -873,7 +830,6 @@ namespace UnityEngine
     {
         public const float PI = 3.14159274f;
         public const float Infinity = float.PositiveInfinity;
-        public const float Epsilon = float.Epsilon;
         public const float Deg2Rad = PI * 2f / 360f;
         public const float Rad2Deg = 1f / Deg2Rad;
 
@@ -882,25 +838,7 @@ namespace UnityEngine
             return Math.Abs(f);
         }
 
-        public static int Abs(int value)
-        {
-            return Math.Abs(value);
-        }
-
         public static float Clamp(float value, float min, float max)
-        {
-            if (value < min)
-            {
-                return min;
-            }
-            if (value > max)
-            {
-                return max;
-            }
-            return value;
-        }
-
-        public static int Clamp(int value, int min, int max)
         {
             if (value < min)
             {
@@ -929,24 +867,10 @@ namespace UnityEngine
         }
 
         // Like Unity (Math.Round), halves round to the even neighbour.
-        public static float Round(float f)
-        {
-            return (float)Math.Round(f);
-        }
 
         public static int RoundToInt(float f)
         {
             return (int)Math.Round(f);
-        }
-
-        public static float Ceil(float f)
-        {
-            return (float)Math.Ceiling(f);
-        }
-
-        public static int CeilToInt(float f)
-        {
-            return (int)Math.Ceiling(f);
         }
 
         public static int Max(int a, int b)
@@ -974,11 +898,6 @@ namespace UnityEngine
             return (float)Math.Sin(f);
         }
 
-        public static float Cos(float f)
-        {
-            return (float)Math.Cos(f);
-        }
-
         public static float Tan(float f)
         {
             return (float)Math.Tan(f);
@@ -989,54 +908,10 @@ namespace UnityEngine
             return (float)Math.Sqrt(f);
         }
 
-        public static float Atan2(float y, float x)
-        {
-            return (float)Math.Atan2(y, x);
-        }
-
-        public static float Acos(float f)
-        {
-            return (float)Math.Acos(f);
-        }
-
-        public static float Asin(float f)
-        {
-            return (float)Math.Asin(f);
-        }
-
-        public static float Pow(float f, float p)
-        {
-            return (float)Math.Pow(f, p);
-        }
-
         // Unity returns 1 for zero.
         public static float Sign(float f)
         {
             return f >= 0f ? 1f : -1f;
-        }
-
-        public static float Lerp(float from, float to, float t)
-        {
-            return from + (to - from) * Clamp01(t);
-        }
-
-        public static bool Approximately(float a, float b)
-        {
-            return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        }
-
-        public static float Repeat(float t, float length)
-        {
-            return t - Floor(t / length) * length;
-        }
-
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Abs(target - current) <= maxDelta)
-            {
-                return target;
-            }
-            return current + Sign(target - current) * maxDelta;
         }
 
         // Invariant-culture number formatting that, like Unity 4 on Mono, never prints "-0.0".
@@ -1103,14 +978,5 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 direction = onUnitSphere;
-                float radius = (float)Math.Cbrt(value);
-                return direction * radius;
-            }
-        }
     }
 }

@@ -164,12 +164,6 @@ namespace UnityEngine
             set { m_gameObject.name = value; }
         }
 
-        public string tag
-        {
-            get { return m_gameObject.tag; }
-            set { m_gameObject.tag = value; }
-        }
-
         public Rigidbody rigidbody
         {
             get { return m_gameObject.rigidbody; }
@@ -195,24 +189,9 @@ namespace UnityEngine
             get { return m_gameObject.guiTexture; }
         }
 
-        public GUIText guiText
-        {
-            get { return m_gameObject.guiText; }
-        }
-
-        public AudioSource audio
-        {
-            get { return m_gameObject.audio; }
-        }
-
         public T GetComponent<T>() where T : Component
         {
             return m_gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return m_gameObject.GetComponent(type);
         }
 
         public T GetComponentInChildren<T>() where T : Component
@@ -273,10 +252,6 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopAllCoroutines()
-        {
-            m_coroutines.Clear();
-        }
     }
 
     public sealed class GameObject : Object
@@ -299,14 +274,6 @@ namespace UnityEngine
             this.name = name;
             m_transform = (Transform)Attach(typeof(Transform));
             Engine.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         /// <summary>
@@ -364,16 +331,6 @@ namespace UnityEngine
         public GUITexture guiTexture
         {
             get { return GetComponent<GUITexture>(); }
-        }
-
-        public GUIText guiText
-        {
-            get { return GetComponent<GUIText>(); }
-        }
-
-        public AudioSource audio
-        {
-            get { return GetComponent<AudioSource>(); }
         }
 
         internal Component Attach(Type type)
@@ -495,17 +452,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.ActiveObjects())
-            {
-                if (go.m_tag == tag)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
     }
 
     public sealed class Transform : Component, IEnumerable
@@ -557,12 +503,6 @@ namespace UnityEngine
         {
             get { return m_localPosition; }
             set { m_localPosition = value; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return m_localRotation; }
-            set { m_localRotation = value; }
         }
 
         public Vector3 localScale
@@ -627,27 +567,12 @@ namespace UnityEngine
             return new Vector3(Divide(local.x, scale.x), Divide(local.y, scale.y), Divide(local.z, scale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position = position + TransformDirection(translation);
-        }
-
         /// <summary>
         /// Turns by angle degrees about axis, in local space.
         /// </summary>
         public void Rotate(Vector3 axis, float angle)
         {
             m_localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
-        }
-
-        public void Rotate(Vector3 eulerAngles)
-        {
-            m_localRotation = m_localRotation * Quaternion.Euler(eulerAngles);
         }
 
         /// <summary>
@@ -659,13 +584,6 @@ namespace UnityEngine
             rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation;
         }
 
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion turn = Quaternion.AngleAxis(angle, axis);
-            position = point + turn * (position - point);
-            rotation = turn * rotation;
-        }
-
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 direction = worldPosition - position;
@@ -675,54 +593,9 @@ namespace UnityEngine
             }
         }
 
-        public void LookAt(Vector3 worldPosition)
-        {
-            LookAt(worldPosition, Vector3.up);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
         public Transform GetChild(int index)
         {
             return m_children[index];
-        }
-
-        public Transform Find(string name)
-        {
-            Transform current = this;
-            foreach (string part in name.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform child in current.m_children)
-                {
-                    if (child.name == part)
-                    {
-                        next = child;
-                        break;
-                    }
-                }
-                if (next == null)
-                {
-                    return null;
-                }
-                current = next;
-            }
-            return current;
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         /// <summary>

@@ -230,12 +230,6 @@ namespace UnityEngine
             set { m_drag = value; }
         }
 
-        public float angularDrag
-        {
-            get { return m_angularDrag; }
-            set { m_angularDrag = value; }
-        }
-
         public bool useGravity
         {
             get { return m_useGravity; }
@@ -321,11 +315,6 @@ namespace UnityEngine
             m_sleeping = false;
         }
 
-        public bool IsSleeping()
-        {
-            return m_sleeping;
-        }
-
         /// <summary>A dynamic body that the step moves and pushes out of colliders.</summary>
         internal bool Simulated
         {
@@ -401,8 +390,6 @@ namespace UnityEngine
     {
         internal Vector3 m_point;
         internal Vector3 m_normal;
-        internal Collider m_thisCollider;
-        internal Collider m_otherCollider;
 
         public Vector3 point
         {
@@ -415,15 +402,6 @@ namespace UnityEngine
             get { return m_normal; }
         }
 
-        public Collider thisCollider
-        {
-            get { return m_thisCollider; }
-        }
-
-        public Collider otherCollider
-        {
-            get { return m_otherCollider; }
-        }
     }
 
     /// <summary>What a collision message tells the receiver about the other side.</summary>
@@ -1047,7 +1025,7 @@ namespace UnityEngine
             c.m_collider = other;
             c.m_relativeVelocity = relative;
             c.m_contacts = touching
-                ? new[] { new ContactPoint { m_point = point, m_normal = normal, m_thisCollider = receiver, m_otherCollider = other } }
+                ? new[] { new ContactPoint { m_point = point, m_normal = normal } }
                 : new ContactPoint[0];
             return c;
         }

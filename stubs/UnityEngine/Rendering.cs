@@ -53,12 +53,6 @@ namespace UnityEngine
             set { m_orthographicSize = value; }
         }
 
-        public float fieldOfView
-        {
-            get { return m_fieldOfView; }
-            set { m_fieldOfView = value; }
-        }
-
         public Color backgroundColor
         {
             get { return m_backgroundColor; }

@@ -80,11 +80,6 @@ namespace UnityEngine
             Console.WriteLine(message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Console.WriteLine("Error: " + message);
@@ -97,12 +92,6 @@ namespace UnityEngine
 
     public sealed class AsyncOperation
     {
-        internal bool m_isDone;
-
-        public bool isDone
-        {
-            get { return m_isDone; }
-        }
     }
 
     public sealed class Application
@@ -128,8 +117,7 @@ namespace UnityEngine
         public static AsyncOperation LoadLevelAsync(string levelName)
         {
             Engine.s_pendingLevel = levelName;
-            Engine.s_pendingLoad = new AsyncOperation();
-            return Engine.s_pendingLoad;
+            return new AsyncOperation();
         }
 
         public static void OpenURL(string url)
@@ -320,7 +308,6 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>();
         private static readonly List<KeyCode> s_down = new List<KeyCode>();
-        private static readonly List<KeyCode> s_released = new List<KeyCode>();
         private static readonly List<KeyValuePair<KeyCode, bool>> s_queue = new List<KeyValuePair<KeyCode, bool>>();
         private static readonly List<KeyCode> s_tapped = new List<KeyCode>();
         private static readonly List<int> s_mouseQueue = new List<int>();
@@ -340,11 +327,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return s_down.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return s_released.Contains(key);
         }
 
         /// <summary>Unity's key names: "escape", "return", "space", "up", "a" ...</summary>
@@ -406,9 +388,9 @@ namespace UnityEngine
                     s_held.Add(e.Key);
                     s_down.Add(e.Key);
                 }
-                else if (s_held.Remove(e.Key))
+                else
                 {
-                    s_released.Add(e.Key);
+                    s_held.Remove(e.Key);
                 }
             }
             s_queue.Clear();
@@ -419,7 +401,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             s_down.Clear();
-            s_released.Clear();
             s_mouseDown.Clear();
             foreach (KeyCode key in s_tapped)
             {
@@ -432,7 +413,6 @@ namespace UnityEngine
         {
             s_held.Clear();
             s_down.Clear();
-            s_released.Clear();
             s_queue.Clear();
             s_tapped.Clear();
             s_mouseQueue.Clear();
@@ -501,7 +481,6 @@ namespace UnityEngine
 
         private WWW(string url, HttpContent content)
         {
-            this.url = url;
             HttpClientHandler handler = new HttpClientHandler();
             string proxy = Environment.GetEnvironmentVariable("http_proxy");
             if (!string.IsNullOrEmpty(proxy))
@@ -512,20 +491,6 @@ namespace UnityEngine
             HttpClient client = new HttpClient(handler);
             client.Timeout = TimeSpan.FromSeconds(20);
             m_request = content == null ? client.GetAsync(url) : client.PostAsync(url, content);
-        }
-
-        public string url { get; private set; }
-
-        public bool isDone
-        {
-            get
-            {
-                if (m_request.IsCompleted)
-                {
-                    Wait();
-                }
-                return m_isDone;
-            }
         }
 
         public string text
