@@ -6,8 +6,6 @@ using UnityEngine;
 
 public static class Scenes
 {
-    public const string PremiumProduct = "MW1_UnlockPremiumLevelsAndEditor";
-
     private static GameObject s_gameLogicPrefab;
     private static GameObject s_iconPrefab;
     private static GameObject s_menuBallPrefab;
@@ -175,7 +173,7 @@ public static class Scenes
         if (GameObject.Find("OuyaGameObject") == null)
         {
             GameObject sdk = Make("OuyaGameObject", null);
-            sdk.AddComponent<OuyaGameObject>().Purchasables = new string[] { PremiumProduct };
+            sdk.AddComponent<OuyaGameObject>().Purchasables = new string[] { "MW1_UnlockPremiumLevelsAndEditor" };
             Object.DontDestroyOnLoad(sdk);
         }
     }
