@@ -1,4 +1,4 @@
-// The example host: starts the game at a scene, then reads typed commands, one a line, each running
+// The example host: starts the game at its loading screen, then reads typed commands, one a line, each running
 // a frame: key K, hold K, release K, click TEXT, type LABEL = TEXT, slide LABEL = N, mouse B X Y,
 // send OBJECT METHOD TEXT, wait N, screen, quit.
 using System;
@@ -7,10 +7,10 @@ using UnityEngine;
 
 public static class Program
 {
-    public static void Main(string[] args)
+    public static void Main()
     {
         Scenes.Register();
-        Engine.LoadScene(args.Length > 0 ? args[0] : "Loading");
+        Engine.LoadScene("Loading");
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -615,6 +615,11 @@ public class MainMenuTitle : MonoBehaviour,
                 selectedIndex = 0;
             }
 
+            if (actionString == "Level Editor")
+            {
+                Application.LoadLevel("LevelEditor");
+            }
+
             if( actionString == "Online" )
             {
                 m_currentOnlineSelectedIndex = 2;
@@ -1339,7 +1344,7 @@ public class MainMenuTitle : MonoBehaviour,
     bool justClosedOnline = false;
 
     private string[] m_mainMenuItems = new string[] { "Play Game", "Game Center", "Quit" };
-    private string[] m_mainMenuItemsNoGameCenter = new string[] { "Play Game", "Online" };
+    private string[] m_mainMenuItemsNoGameCenter = new string[] { "Play Game", "Level Editor", "Online" };
 
     private string[] m_mainMenuItems_MultiplayerNonAuthority = new string[] { };
     private string[] m_mainMenuItems_MultiplayerAuthority = new string[] { };

@@ -41,7 +41,13 @@ public class EditorTests : EngineTest
     [Fact]
     public void SharingAsksForTheLoginOfflineAndUploadsOnline()
     {
-        Engine.LoadScene("LevelEditor");
+        Engine.LoadScene("Frontend");
+        Frames(30);
+        Click("Level Editor");
+        Click("Quit");
+        Frames(30);
+        Assert.Equal("Frontend", Application.loadedLevelName);
+        Click("Level Editor");
         Click("OK");
         Click("Share...");
         Assert.True(Shows("== Need On-Line Login =="));
@@ -51,7 +57,8 @@ public class EditorTests : EngineTest
         StartServer();
         LogIn("maker");
         Assert.True(GameManager.mwOnline);
-        Engine.LoadScene("LevelEditor");
+        Click("Level Editor");
+        Assert.Equal("LevelEditor", Application.loadedLevelName);
         Click("OK");
         Click("Set Level Details...");
         Type("Level Name:", "Shared");

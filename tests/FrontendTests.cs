@@ -48,6 +48,7 @@ public class FrontendTests : EngineTest
         Assert.Equal("Frontend", Application.loadedLevelName);
         Frames(30);
         Assert.True(Shows("[Play Game]"));
+        Assert.True(Shows("[Level Editor]"));
         Assert.True(Shows("[Online]"));
     }
 
@@ -55,6 +56,7 @@ public class FrontendTests : EngineTest
     public void ArrowKeysMoveTheFocusAndReturnActivatesIt()
     {
         StartMenu();
+        Press(KeyCode.RightArrow);
         Press(KeyCode.RightArrow);
         Press(KeyCode.Return);
         Assert.True(Shows("Online Log In"));
@@ -64,11 +66,19 @@ public class FrontendTests : EngineTest
         Assert.False(Shows("Online Log In"));
         Assert.True(Shows("[Play Game]"));
 
-        // Two items: Right twice wraps round to Play Game.
+        // Three items: Right three times wraps round to Play Game.
+        Press(KeyCode.RightArrow);
         Press(KeyCode.RightArrow);
         Press(KeyCode.RightArrow);
         Press(KeyCode.Return);
         Assert.Equal("?", Grid()[1]);
+
+        Key(KeyCode.Escape);
+        Frames(1);
+        Press(KeyCode.RightArrow);
+        Press(KeyCode.Return);
+        Frames(1);
+        Assert.Equal("LevelEditor", Application.loadedLevelName);
     }
 
     [Fact]
@@ -269,6 +279,7 @@ public class FrontendTests : EngineTest
 
         Press(KeyCode.RightArrow);
         Assert.Equal("Pop", samples.clip.name);
+        Press(KeyCode.RightArrow);
         Press(KeyCode.Return);
         Assert.Equal("BigPop", samples.clip.name);
         Assert.True(samples.isPlaying);
