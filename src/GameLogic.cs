@@ -1242,7 +1242,7 @@ public class GameLogic : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, OuyaSDK.I
 						}
 			            Application.LoadLevel(Application.loadedLevelName);
 			        }
-	                int cur = int.Parse(Application.loadedLevelName);
+	                int cur = m_editorObject == null ? int.Parse(Application.loadedLevelName) : GameManager.NUMBER_OF_LEVELS;
 	                if (cur < GameManager.NUMBER_OF_LEVELS && (cur <= 9 || HasPurchasedPremiumLevels()))
 	                {
 		                GUI.SetNextControlName("2");

@@ -544,6 +544,7 @@ public partial class LevelEditor : MonoBehaviour
 		LoadLevel(m_currentLevel);
 		m_showMainMenu = true;
 		m_playingLevel = false;
+		Time.timeScale = 1;
 		
 		RecursiveActive(m_editorCamera.transform, true); 
 		RecursiveActive(m_startPositionMarker.transform, true);

@@ -341,6 +341,7 @@ public partial class LevelEditor : MonoBehaviour
             m_screenShotCamera.gameObject.active = false;
             
             GameManager.SaveLevel(m_currentLevel, texture);
+            m_levelIsDirty = false;
         }
         if(GUILayout.Button("Set Level Details..."))
         {

@@ -22,16 +22,17 @@ public partial class LevelEditor : MonoBehaviour
 
 			if (GUILayout.Button(lvl.levelName))
 			{
+				Level opened = (Level)new XmlSerializer(typeof(Level)).Deserialize(new System.IO.MemoryStream(GameManager.LevelXml(lvl)));
 				if (m_levelIsDirty)
 				{
 					//last minute check to warn user if they're about to lose data...
-					m_pendingLevel = lvl;
+					m_pendingLevel = opened;
 					m_showLevelList = false;
 					m_showLoadConfirmation = true;
 				}
 				else
 				{
-					LoadLevel(lvl);
+					LoadLevel(opened);
 					
 					// Lighting is only touched when the loaded level's setting differs from the
 					// current one, so m_lightsOn must always mirror the light state or this check

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -277,6 +278,8 @@ public class EditorTests : EngineTest
         Click("Save");
         string file = Path.Combine(Engine.DataPath, "MarbleWorld", "Levels", "First");
         Assert.True(File.Exists(file + ".xml") && File.Exists(file + ".png"));
+        Click("New");
+        Assert.False(Shows("== Confirm New Level =="));
 
         OpenEditor();
         Click("Open...");
@@ -284,6 +287,17 @@ public class EditorTests : EngineTest
         Click("First");
         Assert.Equal(("First", 1), (Lvl.levelName, Lvl.blocks.Count));
         Assert.Equal(1, Under("Level").childCount);
+        Click("Close");
+
+        // A change thrown away with New does not come back when the level is opened again.
+        Click("Blocks");
+        Keys(KeyCode.RightArrow, KeyCode.Space);
+        Click("General");
+        Click("New");
+        Click("Yes");
+        Click("Open...");
+        Click("First");
+        Assert.Single(Lvl.blocks);
         Click("Close");
 
         Click("New");
@@ -421,8 +435,14 @@ public class EditorTests : EngineTest
         Engine.KeyUp(KeyCode.RightArrow);
         Assert.Equal(GameLogic.LevelState.LevelState_Finished, GameLogic.currentState);
         Assert.Equal(0, Under("Pickups").childCount);
+        TextWriter stdout = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
         Frames(300);
+        Console.SetOut(stdout);
         Assert.True(Shows("| SCORE / Pickups - 0") && Shows("Total Score - 50 /  AWESOME!"));
+        Assert.True(Shows("[Main Menu]") && Shows("[Try Again]") && Shows("[Next Level] (disabled)"));
+        Assert.DoesNotContain("Exception", log.ToString());
 
         Click("Cancel");
         Assert.True(Shows("== Level Menu =="));
@@ -430,6 +450,13 @@ public class EditorTests : EngineTest
         Assert.Equal(6, Lvl.blocks.Count);
         Assert.Equal(6, Under("Level").childCount);
         Assert.Equal(new Vector3(3, 1, 0), Under("Pickups").GetChild(0).position);
+
+        // Cancel from the pause menu sets the time going again.
+        Click("Run Level");
+        Keys(KeyCode.Return, KeyCode.Escape);
+        Assert.Equal(0f, Time.timeScale);
+        Click("Cancel");
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
