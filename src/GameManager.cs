@@ -211,6 +211,21 @@ public static class GameManager
         localStamps = LoadAll<Stamp>(m_stampFolder);
     }
 
+    /// <summary>
+    /// Writes the stamp's XML to the Stamps folder and lists it once in localStamps.
+    /// </summary>
+    public static void SaveStamp(Stamp stamp)
+    {
+        using (FileStream stream = File.Create(FilePath(m_stampFolder, stamp.stampName, ".xml")))
+        {
+            new XmlSerializer(typeof(Stamp)).Serialize(stream, stamp);
+        }
+        if (!localStamps.Contains(stamp))
+        {
+            localStamps.Add(stamp);
+        }
+    }
+
     public static void DeleteStamp(Stamp stamp)
     {
         localStamps.Remove(stamp);

@@ -40,11 +40,15 @@ public partial class LevelEditor : MonoBehaviour
             m_showStampPlacementMenu = true;
 			
 			// A stamp with no marked blocks is not kept as the selection; the flag lets another
-			// window report that no stamp was made.
+			// window report that no stamp was made. One with blocks is kept in the stamp files.
 			if (m_currentlySelectedStamp.blocks.Count == 0)
 			{
 				m_showNoStamp = true;
                 m_currentlySelectedStamp = null;
+			}
+			else
+			{
+				GameManager.SaveStamp(m_currentlySelectedStamp);
 			}
 				
 		}

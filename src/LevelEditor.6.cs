@@ -628,4 +628,77 @@ public partial class LevelEditor : MonoBehaviour
 		
 		return;
 	}
+	
+	/// <summary>
+	/// The reverse of AddBlockToStamp: the marked block at the cursor leaves the stamp and goes
+	/// back into the level, its data and its object, icon removed.
+	/// </summary>
+	void RemoveBlockFromStamp (Stamp targetStamp, Transform StampParent)
+	{
+		StampBlock stampBlock = null;
+		foreach(StampBlock sb in targetStamp.blocks)
+		{
+			if (sb.position == m_editorCursor.transform.position)
+				stampBlock = sb;
+		}
+		
+		GameObject go = null;
+		foreach(Transform t in StampParent)
+		{
+			if (t.position == m_editorCursor.transform.position)
+				go = t.gameObject;
+		}
+		
+		if (stampBlock == null || go == null)
+		{
+			Debug.Log ("No marked block at cursor location.  Aborting RemoveBlockFromStamp");
+			return;
+		}
+		
+		foreach (Block b in m_currentLevel.blocks)
+		{
+			if (b.position == stampBlock.position)
+			{
+				Debug.Log ("Block already exists at location.  Aborting RemoveBlockFromStamp");
+				return;
+			}
+		}
+		
+		targetStamp.blocks.Remove (stampBlock);
+		Block block = new Block();
+		block.blockName = stampBlock.blockName;
+		block.position = stampBlock.position;
+		block.orientation = stampBlock.orientation;
+		m_currentLevel.blocks.Add (block);
+		
+		// Shown again first: the stamp editor blinks its blocks, and the icon of a hidden block is
+		// not found.
+		go.active = true;
+		Icon i = go.GetComponentInChildren<Icon>();
+		if (i != null)
+			Destroy(i.gameObject);
+		go.transform.parent = m_levelParent.transform;
+	}
+	
+	/// <summary>
+	/// Puts each of the stamp's blocks at the cursor plus its offset from the stamp's first block,
+	/// added as AddBlock adds one or, with remove set, taken out as RemoveBlock takes one out. Both
+	/// check the cell at the cursor, so the cursor visits each cell and is put back after.
+	/// </summary>
+	void ApplyStamp (Stamp stamp, bool remove)
+	{
+		Vector3 cursor = m_editorCursor.transform.position;
+		int rotation = m_editorCursorRotation;
+		foreach(StampBlock sb in stamp.blocks)
+		{
+			m_editorCursor.transform.position = cursor + (sb.position - stamp.blocks[0].position);
+			m_editorCursorRotation = sb.orientation;
+			if (remove)
+				RemoveBlock(m_editorCursor.transform.position);
+			else
+				AddBlock(sb.blockName, m_editorCursor.transform.position);
+		}
+		m_editorCursor.transform.position = cursor;
+		m_editorCursorRotation = rotation;
+	}
 }

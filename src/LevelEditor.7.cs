@@ -747,9 +747,9 @@ public partial class LevelEditor : MonoBehaviour
                 AddBlockToStamp(m_currentlySelectedStamp, m_currentlySelectedStampParent.transform);
                 AudioManager.PlaySample("BigPop");
             }
-            // In stamp mode X only plays the sound and does not change the stamp.
             if (Input.GetKeyDown(KeyCode.X))
             {
+                RemoveBlockFromStamp(m_currentlySelectedStamp, m_currentlySelectedStampParent.transform);
                 AudioManager.PlaySample("BigPop");
             }
 
@@ -1225,6 +1225,20 @@ public partial class LevelEditor : MonoBehaviour
                     m_editorCursor.transform.position = pos;
                     m_selector.transform.position=pos;
 
+                }
+
+                // In the user stamp placement window, Space applies the selected stamp at the
+                // cursor and X deletes the level blocks it covers there.
+                if (m_showStampPlacementMenu && (selectedOperation == 8) && m_currentlySelectedStamp != null)
+                {
+                    if (Input.GetKeyDown(KeyCode.Space))
+                    {
+                        ApplyStamp(m_currentlySelectedStamp, false);
+                    }
+                    if (Input.GetKeyDown(KeyCode.X))
+                    {
+                        ApplyStamp(m_currentlySelectedStamp, true);
+                    }
                 }
             }
 

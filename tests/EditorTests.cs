@@ -348,19 +348,38 @@ public class EditorTests : EngineTest
     }
 
     [Fact]
-    public void UserStampsRecordTheMarkedBlocksOrReportNoStamp()
+    public void UserStampsAreMadeKeptAppliedDeletedWithAndUnmarkedOrReportNoStamp()
     {
         OpenEditor();
         Click("Blocks");
-        Keys(KeyCode.Space, KeyCode.RightArrow, KeyCode.Space);
+        Keys(KeyCode.Space, KeyCode.RightArrow, KeyCode.M, KeyCode.Space);
         Click("User Stamps");
         Click("New...");
         Assert.True(Shows("== User Stamp Details =="));
-        Key(KeyCode.Space);
-        Assert.Equal(new[] { Vector3.zero }, Lvl.blocks.Select(b => b.position));
+        Keys(KeyCode.Space, KeyCode.LeftArrow, KeyCode.Space);
+        Assert.Empty(Lvl.blocks);
         Assert.Equal(new Vector3(1, 0, 0), GameObject.Find("NewStamp").transform.GetChild(0).position);
+
+        // Unmark puts the block back into the level, its data and its object.
+        Key(KeyCode.X);
+        Assert.Equal((Vector3.zero, "Cube"), (Lvl.blocks.Single().position, Under("Level").GetChild(0).name));
+        Assert.Null(Under("Level").GetChild(0).GetComponentInChildren<Icon>());
+        Key(KeyCode.Space);
         Click("Done");
         Assert.True(Shows("Selected Stamp: NewStamp"));
+        Assert.True(Shows("[NewStamp]"));
+        string file = Directory.GetFiles(Engine.DataPath, "NewStamp.xml", SearchOption.AllDirectories).Single();
+        Stamp saved = (Stamp)new XmlSerializer(typeof(Stamp)).Deserialize(new StringReader(File.ReadAllText(file)));
+        Assert.Equal(new[] { (new Vector3(1, 0, 0), 1), (Vector3.zero, 0) }, saved.blocks.Select(b => (b.position, b.orientation)));
+
+        // Applied two cells forward: the first block at the cursor, the other at its offset.
+        Keys(KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.Space);
+        Assert.Equal(new[] { (new Vector3(0, 0, 2), 1), (new Vector3(-1, 0, 2), 0) }, Lvl.blocks.Select(b => (b.position, b.orientation)));
+        Assert.Equal(90f, Under("Level").GetChild(0).rotation.eulerAngles.y, 3);
+        Key(KeyCode.X);
+        Frames(1);
+        Assert.Empty(Lvl.blocks);
+        Assert.Equal(0, Under("Level").childCount);
 
         Click("New...");
         Click("Done");
@@ -368,6 +387,12 @@ public class EditorTests : EngineTest
         Click("OK");
         Assert.True(Shows("== User Stamp Placement =="));
         Assert.False(Shows("Selected Stamp:"));
+
+        // A new start lists the stamp from its file.
+        GameManager.localStamps.Clear();
+        OpenEditor();
+        Click("User Stamps");
+        Assert.True(Shows("[NewStamp]"));
     }
 
     [Fact]
