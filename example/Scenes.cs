@@ -2,6 +2,7 @@
 // the objects the scripts look up by name and the components with their public fields set, and
 // registers a blank placeholder for each asset the code loads. No art: names and components only.
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public static class Scenes
@@ -139,14 +140,23 @@ public static class Scenes
         FlagWorld();
 
         LevelSpawner spawner = Make("LevelSpawner", null).AddComponent<LevelSpawner>();
-        GameManager.CheckForLevelFolder("MarbleWorld");
-        GameManager.LoadLevels();
         spawner.currentLevel = new Level();
-        foreach (Level level in GameManager.levelList)
+        // The editor's level folder: the one under the data folder that holds "Levels".
+        string[] folders = Directory.Exists(Application.persistentDataPath) ? Directory.GetDirectories(Application.persistentDataPath) : new string[0];
+        foreach (string folder in folders)
         {
-            if (level.levelName == name)
+            if (!Directory.Exists(Path.Combine(folder, "Levels")))
             {
-                spawner.currentLevel = level;
+                continue;
+            }
+            GameManager.CheckForLevelFolder(Path.GetFileName(folder));
+            GameManager.LoadLevels();
+            foreach (Level level in GameManager.levelList)
+            {
+                if (level.levelName == name)
+                {
+                    spawner.currentLevel = level;
+                }
             }
         }
 

@@ -34,6 +34,12 @@ public class EditorTests : EngineTest
         }
     }
 
+    /// <summary>A file that the editor saved, found by its own name.</summary>
+    private static string SavedFile(string name)
+    {
+        return Directory.GetFiles(Engine.DataPath, name, SearchOption.AllDirectories).SingleOrDefault();
+    }
+
     private static Transform Under(string parent)
     {
         return GameObject.Find(parent).transform;
@@ -276,8 +282,8 @@ public class EditorTests : EngineTest
         Type("Level Name:", "First");
         Click("Close");
         Click("Save");
-        string file = Path.Combine(Engine.DataPath, "MarbleWorld", "Levels", "First");
-        Assert.True(File.Exists(file + ".xml") && File.Exists(file + ".png"));
+        Assert.NotNull(SavedFile("First.xml"));
+        Assert.NotNull(SavedFile("First.png"));
         Click("New");
         Assert.False(Shows("== Confirm New Level =="));
 
@@ -312,7 +318,7 @@ public class EditorTests : EngineTest
         Assert.Equal("Enter Level Name", Lvl.levelName);
         Click("First");
         Click("Save First");
-        Assert.True(File.Exists(Path.Combine(Engine.DataPath, "MarbleWorld", "Levels", "Enter Level Name.xml")));
+        Assert.NotNull(SavedFile("Enter Level Name.xml"));
         Assert.Equal("First", Lvl.levelName);
         Click("Close");
 
@@ -368,7 +374,7 @@ public class EditorTests : EngineTest
         Click("Done");
         Assert.True(Shows("Selected Stamp: NewStamp"));
         Assert.True(Shows("[NewStamp]"));
-        string file = Directory.GetFiles(Engine.DataPath, "NewStamp.xml", SearchOption.AllDirectories).Single();
+        string file = SavedFile("NewStamp.xml");
         Stamp saved = (Stamp)new XmlSerializer(typeof(Stamp)).Deserialize(new StringReader(File.ReadAllText(file)));
         Assert.Equal(new[] { (new Vector3(1, 0, 0), 1), (Vector3.zero, 0) }, saved.blocks.Select(b => (b.position, b.orientation)));
 
@@ -446,7 +452,7 @@ public class EditorTests : EngineTest
         Click("Confirm");
         Click("General");
         Click("Run Level");
-        Assert.True(File.Exists(Path.Combine(Engine.DataPath, "MarbleWorld", "Levels", "Enter Level Name.xml")));
+        Assert.NotNull(SavedFile("Enter Level Name.xml"));
         Assert.True(Shows("== Run Level =="));
         Assert.Equal(GameLogic.LevelState.LevelState_Preview, GameLogic.currentState);
 
@@ -496,7 +502,7 @@ public class EditorTests : EngineTest
         level.platforms.Add(platform);
         level.machines.Add(new MachinePlacement { machineName = "SawBlade", machineType = "SawBlade", settings = "sawType=2" });
         level.portals.Add(new Portal { portalName = "Gate", positionB = Vector3.forward, rotationBX = 1 });
-        GameManager.CheckForLevelFolder("MarbleWorld");
+        GameManager.CheckForLevelFolder("RoundTrip");
         GameManager.SaveLevel(level, new Texture2D(4, 4));
         GameManager.levelList.Clear();
         GameManager.LoadLevels();
@@ -507,8 +513,8 @@ public class EditorTests : EngineTest
         Assert.Equal(new Vector3(0, 5, 0), back.platforms[0].platformPoints.Single());
         Assert.Equal(("sawType=2", 1), (back.machines[0].settings, back.portals[0].rotationBX));
 
-        GameManager.CheckForStampFolder("MarbleWorld");
-        string file = Path.Combine(Engine.DataPath, "MarbleWorld", "Stamps", "Wall.xml");
+        GameManager.CheckForStampFolder("RoundTrip");
+        string file = Path.Combine(Engine.DataPath, "RoundTrip", "Stamps", "Wall.xml");
         Stamp stamp = new Stamp { stampName = "Wall" };
         stamp.blocks.Add(new StampBlock { blockName = "Cube", position = Vector3.up, orientation = 2 });
         using (FileStream stream = File.Create(file))

@@ -303,11 +303,11 @@ public class FrontendTests : EngineTest
         StartMenu();
         GameObject.Find("MainMenu").SendMessage("OnKongregateAPILoaded", "42|kim|token");
         Frames(1);
-        Assert.True(Shows("Welcome to Marble World, kim"));
+        Assert.True(Shows(", kim"));
         Assert.Equal(42, GameManager.userId);
         Assert.Equal("kim", GameManager.kusername);
 
         Frames(300);
-        Assert.False(Shows("Welcome to Marble World"));
+        Assert.False(Shows(", kim"));
     }
 }

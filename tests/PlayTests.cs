@@ -24,7 +24,7 @@ public class PlayTests : EngineTest
             level.blocks.Add(new Block { blockName = "Cube", position = new Vector3(x, 0, 0) });
         }
         level.pickups.Add(new PickupPlacement { pickupName = "GoldDiamond", position = new Vector3(2, 1, 0) });
-        GameManager.CheckForLevelFolder("MarbleWorld");
+        GameManager.CheckForLevelFolder("PlayTests");
         GameManager.SaveLevel(level, new Texture2D(4, 4));
         Engine.LoadScene(number);
         Frames(30);

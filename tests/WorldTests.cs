@@ -19,7 +19,7 @@ public class WorldTests : EngineTest
                 level.blocks.Add(new Block { blockName = "Cube", position = new Vector3(x, 0, z) });
             }
         }
-        GameManager.CheckForLevelFolder("MarbleWorld");
+        GameManager.CheckForLevelFolder("WorldTests");
         GameManager.SaveLevel(level, new Texture2D(4, 4));
         Engine.LoadScene("1");
         Frames(30);
