@@ -1,6 +1,6 @@
-// The example host: starts the game at its loading screen, then reads typed commands, one a line, each running
-// a frame: key K, hold K, release K, click TEXT, type LABEL = TEXT, slide LABEL = N, mouse B X Y,
-// send OBJECT METHOD TEXT, wait N, screen, quit.
+// The example host: starts the game at its loading screen, then reads typed commands, one a line,
+// each running a frame: key K, hold K, release K, click TEXT, type LABEL = TEXT, slide LABEL = N,
+// mouse B X Y, send OBJECT METHOD TEXT, wait N, screen, quit.
 using System;
 using System.Globalization;
 using UnityEngine;
