@@ -617,7 +617,14 @@ public class MainMenuTitle : MonoBehaviour,
 
             if (actionString == "Level Editor")
             {
-                Application.LoadLevel("LevelEditor");
+                if (HasPurchasedPremiumLevels())
+                {
+                    Application.LoadLevel("LevelEditor");
+                }
+                else
+                {
+                    PurchasePremiumLevelsAndLevelEditor();
+                }
             }
 
             if( actionString == "Online" )

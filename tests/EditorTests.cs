@@ -48,6 +48,7 @@ public class EditorTests : EngineTest
     [Fact]
     public void SharingAsksForTheLoginOfflineAndUploadsOnline()
     {
+        OuyaSDK.GrantForTest("MW1_UnlockPremiumLevelsAndEditor");
         Engine.LoadScene("Frontend");
         Frames(30);
         Click("Level Editor");

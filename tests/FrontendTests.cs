@@ -73,8 +73,17 @@ public class FrontendTests : EngineTest
         Press(KeyCode.Return);
         Assert.Equal("?", Grid()[1]);
 
+        // Level Editor is part of the purchase: unpaid, Return asks the store and the menu stays.
         Key(KeyCode.Escape);
         Frames(1);
+        Press(KeyCode.RightArrow);
+        Press(KeyCode.Return);
+        Frames(1);
+        Assert.False(PlayerPrefs.HasKey(Premium));
+        Assert.Equal("Frontend", Application.loadedLevelName);
+
+        OuyaSDK.GrantForTest(Premium);
+        StartMenu();
         Press(KeyCode.RightArrow);
         Press(KeyCode.Return);
         Frames(1);
