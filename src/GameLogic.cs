@@ -1253,6 +1253,7 @@ public class GameLogic : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, OuyaSDK.I
 	                        {
 	                            GameManager.PostScore(m_totalScore);
 	                        }
+	                        GameManager.currentLevel = cur + 1;
 	                        Application.LoadLevel((cur + 1).ToString());
 	                    }
 	                }

@@ -112,6 +112,11 @@ public class PlayTests : EngineTest
 
         Click("Next Level");
         Assert.Equal("2", Application.loadedLevelName);
+        Frames(30);
+        Key(KeyCode.Escape);
+        Frames(2);
+        Assert.Equal("Frontend", Application.loadedLevelName);
+        Assert.StartsWith("*", Engine.Screen.Single(l => l.StartsWith("grid: ")).Substring(6).Split(" | ")[1]);
     }
 
     [Fact]
