@@ -10,9 +10,9 @@ public class FlagRotator : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 	
-		if(Camera.current != null)
+		if(Camera.main != null)
 		{
-			transform.LookAt(Camera.current.transform.position, Vector3.up);
+			transform.LookAt(Camera.main.transform.position, Vector3.up);
 			Quaternion rotation = transform.rotation;
 			Vector3 angles = rotation.eulerAngles;
 			// Only yaw is kept, so the flag turns to the camera but stays upright.

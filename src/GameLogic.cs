@@ -153,6 +153,7 @@ public class GameLogic : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, OuyaSDK.I
 	
 	private void OnDestroy()
 	{
+		OuyaSDK.unregisterMenuButtonUpListener(this);
 		OuyaSDK.unregisterMenuAppearingListener(this);
 		OuyaSDK.unregisterPauseListener(this);
 		OuyaSDK.unregisterResumeListener(this);

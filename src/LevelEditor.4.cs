@@ -515,13 +515,14 @@ public partial class LevelEditor : MonoBehaviour
         if(m_firstTimeShare)
         {
             // ReadPixels copies from whichever RenderTexture is active, so m_levelTexture must be
-            // made active first or the screen buffer would be captured instead. The active render
-            // texture is left pointing at m_levelTexture afterwards.
+            // made active first or the screen buffer would be captured instead. The screen is made
+            // active again afterwards, so the window below draws to it.
             RenderTexture.active = m_levelTexture;
             m_capturedTexture.ReadPixels(new Rect(0,0,m_levelTexture.width, m_levelTexture.height),0,0);
             // Apply uploads the read pixels to the GPU; without it the Box below would draw the
             // texture's old contents.
             m_capturedTexture.Apply();
+            RenderTexture.active = null;
 
             m_firstTimeShare = false;
         }

@@ -756,6 +756,7 @@ public partial class LevelEditor : MonoBehaviour
                 newMachineObject.name = machine.machineName;
                 newMachineObject.transform.position = machine.position;
                 newMachineObject.AddComponent<Machine>();
+                newMachineObject.transform.parent = m_machineParent.transform;
             }
         }
 

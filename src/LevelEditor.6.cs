@@ -348,7 +348,7 @@ public partial class LevelEditor : MonoBehaviour
 			{
 				Debug.Log("Found in level data");
 				//we've found our block, remove from scene....
-				foreach (Transform t in m_levelParent.transform)
+				foreach (Transform t in (b.isRigidBody ? m_levelRBParent : m_levelParent).transform)
 				{
 					if (t.position == position)
 					{

@@ -1047,16 +1047,12 @@ public partial class LevelEditor : MonoBehaviour
 
                 if (Input.GetKeyDown(KeyCode.M))
                 {
-                    // Each M press adds 90 degrees of yaw to the end marker, and the stored count
-                    // is the new yaw divided by 90. Example: yaw 270 becomes 360, which is stored
-                    // as 4 and not wrapped to 0.
+                    // Each M press adds a quarter turn to the stored yaw count, which runs 1 to 4 (4
+                    // is not wrapped to 0), and the end marker is turned from the stored counts as
+                    // LoadLevel turns it.
                     Quaternion q = m_currentlySelectedPortalPointA.transform.rotation;
-                    Vector3 v = q.eulerAngles;
-                    v.y += 90f;
-                    // The angle is floored before the division because eulerAngles can return
-                    // values such as 89.99, which would otherwise be cut down to the wrong count.
-                    v.y = Mathf.FloorToInt(v.y);
-                    m_currentlySelectedPortal.rotationAY = (int)(v.y / 90);
+                    m_currentlySelectedPortal.rotationAY = m_currentlySelectedPortal.rotationAY % 4 + 1;
+                    Vector3 v = new Vector3(90f * m_currentlySelectedPortal.rotationAX, 90f * m_currentlySelectedPortal.rotationAY, 0f);
 
                     q.eulerAngles = v;
                     m_currentlySelectedPortalPointA.transform.rotation = q;
@@ -1065,13 +1061,10 @@ public partial class LevelEditor : MonoBehaviour
                 if (Input.GetKeyDown(KeyCode.N))
                 {
                     Quaternion q = m_currentlySelectedPortalPointA.transform.rotation;
-                    Vector3 v = q.eulerAngles;
                     // N does the same for pitch. Unity re-expresses eulerAngles once x passes 90,
-                    // so the stored x count comes from whatever angle is read back on the next
-                    // press.
-                    v.x += 90f;
-                    v.x = Mathf.FloorToInt(v.x);
-                    m_currentlySelectedPortal.rotationAX = (int)(v.x / 90);
+                    // so no angle is read back.
+                    m_currentlySelectedPortal.rotationAX = m_currentlySelectedPortal.rotationAX % 4 + 1;
+                    Vector3 v = new Vector3(90f * m_currentlySelectedPortal.rotationAX, 90f * m_currentlySelectedPortal.rotationAY, 0f);
                     q.eulerAngles = v;
                     m_currentlySelectedPortalPointA.transform.rotation = q;
                 }
@@ -1140,10 +1133,8 @@ public partial class LevelEditor : MonoBehaviour
                 if (Input.GetKeyDown(KeyCode.M))
                 {
                     Quaternion q = m_currentlySelectedPortalPointB.transform.rotation;
-                    Vector3 v = q.eulerAngles;
-                    v.y += 90f;
-                    v.y = Mathf.FloorToInt(v.y);
-                    m_currentlySelectedPortal.rotationBY = (int)(v.y / 90);
+                    m_currentlySelectedPortal.rotationBY = m_currentlySelectedPortal.rotationBY % 4 + 1;
+                    Vector3 v = new Vector3(90f * m_currentlySelectedPortal.rotationBX, 90f * m_currentlySelectedPortal.rotationBY, 0f);
                     q.eulerAngles = v;
                     m_currentlySelectedPortalPointB.transform.rotation = q;
                 }
@@ -1151,10 +1142,8 @@ public partial class LevelEditor : MonoBehaviour
                 if (Input.GetKeyDown(KeyCode.N))
                 {
                     Quaternion q = m_currentlySelectedPortalPointB.transform.rotation;
-                    Vector3 v = q.eulerAngles;
-                    v.x += 90f;
-                    v.x = Mathf.FloorToInt(v.x);
-                    m_currentlySelectedPortal.rotationBX = (int)(v.x / 90);
+                    m_currentlySelectedPortal.rotationBX = m_currentlySelectedPortal.rotationBX % 4 + 1;
+                    Vector3 v = new Vector3(90f * m_currentlySelectedPortal.rotationBX, 90f * m_currentlySelectedPortal.rotationBY, 0f);
                     q.eulerAngles = v;
                     m_currentlySelectedPortalPointB.transform.rotation = q;
                 }
@@ -1244,7 +1233,7 @@ public partial class LevelEditor : MonoBehaviour
 
             // Zoom is continuous while the key is held and scales with frame time, 10 orthographic
             // units per second. The selector camera copies the same size so the two views stay
-            // lined up. There is no lower bound.
+            // lined up. Zooming in stops at a size of 1.
             if (Input.GetKey(KeyCode.Minus))
             {
                 m_editorCamera.orthographicSize += 10f * Time.deltaTime;
@@ -1252,7 +1241,7 @@ public partial class LevelEditor : MonoBehaviour
             }
             if (Input.GetKey(KeyCode.Equals))
             {
-                m_editorCamera.orthographicSize -= 10f * Time.deltaTime;
+                m_editorCamera.orthographicSize = Mathf.Max(m_editorCamera.orthographicSize - 10f * Time.deltaTime, 1f);
                 m_selectorCamera.orthographicSize = m_editorCamera.orthographicSize;
             }
 

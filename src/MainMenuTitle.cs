@@ -17,6 +17,7 @@ public class MainMenuTitle : MonoBehaviour,
 
     void OnDestroy()
 	{
+		OuyaSDK.unregisterMenuButtonUpListener( this );
 		OuyaSDK.unregisterMenuAppearingListener( this );
         OuyaSDK.unregisterPauseListener( this );
         OuyaSDK.unregisterResumeListener( this );
@@ -694,6 +695,11 @@ public class MainMenuTitle : MonoBehaviour,
 
                 Debug.Log(createUser.text);
 
+                if (createUser.error != null)
+                {
+                    statusText = "Status: Connection to server could not be established.  Try again later";
+                }
+
                 if (createUser.text.Contains("success"))
                 {
                     statusText = "Status: User created.";
@@ -1191,7 +1197,7 @@ public class MainMenuTitle : MonoBehaviour,
                 }
             }
 
-            if ((false == justClosedOnline && false == showLoginWindow && Input.GetKeyDown(KeyCode.Return)) || OuyaInputManager.GetButtonDown("O", OuyaSDK.OuyaPlayer.player1))
+            if (false == justClosedOnline && false == showLoginWindow && (Input.GetKeyDown(KeyCode.Return) || OuyaInputManager.GetButtonDown("O", OuyaSDK.OuyaPlayer.player1)))
             {
                 if (m_showLevelSelect)
                 {

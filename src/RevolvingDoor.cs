@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Spins about its own up axis at rotationSpeed while the game runs.
@@ -18,9 +19,9 @@ public class RevolvingDoor : Machine {
 			switch(pair.Key) {
 				
 			case "rotationSpeed":
-				// float.Parse follows the current culture, the same one ToString uses in
-				// GetSettings.
-				rotationSpeed = float.Parse(pair.Value);
+				// float.Parse reads the invariant culture that ToString writes in GetSettings, so
+				// a decimal comma never meets the ',' between pairs.
+				rotationSpeed = float.Parse(pair.Value, CultureInfo.InvariantCulture);
 				break;
 			}
 		}
@@ -28,7 +29,7 @@ public class RevolvingDoor : Machine {
 	
 	public override string GetSettings() {
 		
-		return "rotationSpeed=" + rotationSpeed.ToString();
+		return "rotationSpeed=" + rotationSpeed.ToString(CultureInfo.InvariantCulture);
 	}
 	
 	public override string GetMachineName() {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// A wall saw that can stay put, move up and down, or move side to side along a sine wave, spinning
@@ -34,13 +35,13 @@ public class SawBlade : Machine {
 			switch(pair.Key) {
 
 			case "sawMovementSpeed":
-				sawMovementSpeed = float.Parse(pair.Value);
+				sawMovementSpeed = float.Parse(pair.Value, CultureInfo.InvariantCulture);
 				break;
 			case "sawMovementOffset":
-				sawMovementOffset = float.Parse(pair.Value);
+				sawMovementOffset = float.Parse(pair.Value, CultureInfo.InvariantCulture);
 				break;
 			case "sawMovementLength":
-				sawMovementLength = float.Parse(pair.Value);
+				sawMovementLength = float.Parse(pair.Value, CultureInfo.InvariantCulture);
 				break;
 			case "sawType":
 				// Only 0 to 2 name a SawType; any other number ends up in the fallback branch that
@@ -82,9 +83,9 @@ public class SawBlade : Machine {
 	public override string GetSettings () {
 
 		return
-			"sawMovementSpeed=" + sawMovementSpeed.ToString() + "," +
-			"sawMovementOffset=" + sawMovementOffset.ToString() + "," +
-			"sawMovementLength=" + sawMovementLength.ToString() + "," +
+			"sawMovementSpeed=" + sawMovementSpeed.ToString(CultureInfo.InvariantCulture) + "," +
+			"sawMovementOffset=" + sawMovementOffset.ToString(CultureInfo.InvariantCulture) + "," +
+			"sawMovementLength=" + sawMovementLength.ToString(CultureInfo.InvariantCulture) + "," +
 			"sawType=" + ((int)(sawType)).ToString() + "," +
 			"sawRotation=" + sawRotation.ToString();
 	}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Builds a belt of treadmillLength one-unit sections along its right axis and slides them along to
@@ -65,7 +66,7 @@ public class TreadmillController : Machine {
 			switch(pair.Key) {
 				
 			case "treadmillSpeed":
-				treadmillSpeed = float.Parse(pair.Value);
+				treadmillSpeed = float.Parse(pair.Value, CultureInfo.InvariantCulture);
 				break;
 			case "treadmillLength":
 				treadmillLength = int.Parse(pair.Value);
@@ -105,7 +106,7 @@ public class TreadmillController : Machine {
 	public override string GetSettings() {
 
 		return
-			"treadmillSpeed=" + treadmillSpeed.ToString() + "," +
+			"treadmillSpeed=" + treadmillSpeed.ToString(CultureInfo.InvariantCulture) + "," +
 			"treadmillLength=" + treadmillLength.ToString() + "," +
 			"treadmillDirection=" + ((int)(treadmillDirection)).ToString()
 			;

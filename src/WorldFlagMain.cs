@@ -97,7 +97,7 @@ public class WorldFlagMain : MonoBehaviour
 	
 	public string RandomFlag()
 	{
-		return flagIndexes[(int)Mathf.Floor(Random.value*flagIndexes.Length)];
+		return flagIndexes[Random.Range(0, flagIndexes.Length)];
 	}
 	
 	public Vector2 GetTextureOffset(int idx)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -114,6 +115,9 @@ public class EditorTests : EngineTest
         Key(KeyCode.X);
         Assert.Equal(new[] { Vector3.zero }, Lvl.blocks.Select(b => b.position));
         Assert.Equal(1, Under("Level").childCount);
+        Keys(KeyCode.LeftArrow, KeyCode.R, KeyCode.X);
+        Assert.Empty(Lvl.blocks);
+        Assert.Equal(0, Under("LevelRB").childCount);
     }
 
     [Fact]
@@ -194,6 +198,8 @@ public class EditorTests : EngineTest
     [Fact]
     public void MachinesAreAddedRetypedSetUpWithTheirKeysAndDeleted()
     {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         OpenEditor();
         Click("Machines");
         Assert.True(Shows("| Selected machine: RevolvingDoor |"));
@@ -207,6 +213,7 @@ public class EditorTests : EngineTest
         Assert.StartsWith("sawMovementSpeed=0.9,", Lvl.machines[1].settings);
         Assert.Contains("treadmillLength=3", Lvl.machines[2].settings);
         Assert.Equal(3, Under("Machines").GetChild(2).GetComponent<TreadmillController>().treadmillLength);
+        CultureInfo.CurrentCulture = culture;
 
         Key(KeyCode.X);
         Assert.Equal(new[] { Vector3.zero, Vector3.right }, Lvl.machines.Select(m => m.position));
@@ -226,11 +233,12 @@ public class EditorTests : EngineTest
         Keys(KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Space, KeyCode.M);
         Click("Done");
         Click("Set point B location and rotation...");
-        Keys(KeyCode.UpArrow, KeyCode.Space, KeyCode.N);
+        Keys(KeyCode.UpArrow, KeyCode.Space, KeyCode.N, KeyCode.N, KeyCode.N);
         Click("Done");
-        Assert.Equal((new Vector3(2, 0, 0), 1, new Vector3(2, 0, 1), 1), (portal.positionA, portal.rotationAY, portal.positionB, portal.rotationBX));
+        Assert.Equal((new Vector3(2, 0, 0), 1, new Vector3(2, 0, 1), 3), (portal.positionA, portal.rotationAY, portal.positionB, portal.rotationBX));
         PortalParent ends = Find<PortalParent>("NewPortal");
         Assert.Equal(portal.positionB, ends.pointB.transform.position);
+        Assert.True(Quaternion.Angle(Quaternion.Euler(270, 0, 0), ends.pointB.transform.rotation) < 1);
         Assert.Equal(90f, ends.pointA.transform.rotation.eulerAngles.y, 3);
 
         Click("Close");

@@ -196,6 +196,7 @@ public static class OuyaSDK
     /// One list holds every listener, so unregistering any kind drops the object; the game
     /// unregisters all kinds together when the object goes.
     /// </summary>
+    public static void unregisterMenuButtonUpListener(IMenuButtonUpListener listener) { s_listeners.Remove(listener); }
     public static void unregisterMenuAppearingListener(IMenuAppearingListener listener) { s_listeners.Remove(listener); }
     public static void unregisterPauseListener(IPauseListener listener) { s_listeners.Remove(listener); }
     public static void unregisterResumeListener(IResumeListener listener) { s_listeners.Remove(listener); }
